@@ -1,0 +1,6 @@
+/// <summary>
+/// The NPC's location marker: it follows its target as HUDFollowTarget does.
+/// </summary>
+public class HUDFollowLocation : HUDFollowTarget
+{
+}
