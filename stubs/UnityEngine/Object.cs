@@ -59,7 +59,7 @@ namespace UnityEngine
 		// Calls the method on each script of the object, private ones too.
 		public void SendMessage(string methodName)
 		{
-			foreach (var component in components.ToList())
+			foreach (var component in components)
 				Engine.Call(component, methodName);
 		}
 
