@@ -19,7 +19,7 @@ namespace UnityEngine
 		}
 
 		// The active objects, each before its children; an inactive object hides its children.
-		internal static IEnumerable<GameObject> Scene()	=>	Active(roots.ToList());
+		internal static IEnumerable<GameObject> Scene()	=>	Active(roots);
 
 		static IEnumerable<GameObject> Active(IEnumerable<Transform> transforms)	=>
 			transforms.Where(t => t.gameObject.active).SelectMany(t => Active(t.children).Prepend(t.gameObject));
