@@ -120,14 +120,14 @@ public class NPCControl : MonoBehaviour
 	
 	private	void CreateHUDLocation()
 	{
-		var	HUDLocationInstance	=	Instantiate(npcHUDLocationPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		var	npcHUDLocationInstance	=	Instantiate(npcHUDLocationPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 		// The prefab scale is saved before reparenting and restored after, so the marker keeps its
 		// authored size under npcHUDGroup.
-		var	position	=	HUDLocationInstance.transform.localScale;
-		var	hudLocationScript	=	HUDLocationInstance.GetComponent<HUDFollowLocation>();
+		var	scale	=	npcHUDLocationInstance.transform.localScale;
+		var	hudLocationScript	=	npcHUDLocationInstance.GetComponent<HUDFollowLocation>();
 		hudLocationScript.target	=	transform;
-		HUDLocationInstance.transform.parent	=	npcHUDGroup;
-		HUDLocationInstance.transform.localScale	=	position;
+		npcHUDLocationInstance.transform.parent	=	npcHUDGroup;
+		npcHUDLocationInstance.transform.localScale	=	scale;
 	}
 	
 	private	void CreateHUDText()
