@@ -389,17 +389,15 @@ public class NPCControl : MonoBehaviour
 		
 		var	targetDir	=	pos - transform.position;
 		var	angle	=	ContAngle(Vector3.forward, targetDir);
-		var	a2	=	ContAngle(transform.forward, Vector3.forward);
+		var	bodyAngle	=	ContAngle(transform.forward, Vector3.forward);
 		
 		// Rotations are around the aim's local forward axis, so the aim child is expected to lie
 		// with its forward axis vertical.
-		var	q1	=	Quaternion.AngleAxis(angle, Vector3.forward);
-		var	q2	=	Quaternion.AngleAxis(a2, Vector3.forward);
+		var	targetRotation	=	Quaternion.AngleAxis(angle, Vector3.forward);
+		var	bodyRotation	=	Quaternion.AngleAxis(bodyAngle, Vector3.forward);
 		// Slerp by 3*deltaTime eases the aim toward the goal, covering about 5% per frame at 60
 		// fps.
-		var	q3	=	Quaternion.Slerp(aimScript.transform.localRotation, q1 * q2, 3.0f * Time.deltaTime);
-		
-		aimScript.transform.localRotation	=	q3;
+		aimScript.transform.localRotation	=	Quaternion.Slerp(aimScript.transform.localRotation, targetRotation * bodyRotation, 3.0f * Time.deltaTime);
 	}
 	
 	public	int	PatrolPath()
