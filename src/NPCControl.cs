@@ -359,13 +359,13 @@ public class NPCControl : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Returns +1 or -1 for the side of targetDir around up; a zero dot gives 0 from Mathf.Sign's
-	/// rules only if it is exactly 0, otherwise 1.
+	/// Returns +1 or -1 for the side of targetDir around up; a zero dot gives +1, as Mathf.Sign(0)
+	/// is 1.
 	/// </summary>
 	public int AngleDir(Vector3 fwd, Vector3 targetDir, Vector3 up) {
-	    var	_cross	=	Vector3.Cross( fwd, targetDir);
-	    var	_dot	=	Vector3.Dot( _cross, up);
-	    return (int)Mathf.Sign(_dot);
+	    var	cross	=	Vector3.Cross( fwd, targetDir);
+	    var	dot	=	Vector3.Dot( cross, up);
+	    return (int)Mathf.Sign(dot);
 	}
 	
 	/// <summary>
