@@ -206,9 +206,7 @@ public class NPCControl : MonoBehaviour
 	private	void SpawnPickupItem(Vector3 pos)
 	{
 		// Range(0, 20) yields 0..19, so values 0 and 1 give a 2 in 20 (10%) drop chance.
-		var	rndValue	=	UnityEngine.Random.Range(0, 20);
-		
-		if (rndValue < 2)
+		if (UnityEngine.Random.Range(0, 20) < 2)
 		{
 			var	spawnInstance	=	Instantiate(healItemPrefab, pos, Quaternion.identity) as GameObject;
 			spawnInstance.transform.parent	=	pickupItemGroup;
@@ -247,8 +245,7 @@ public class NPCControl : MonoBehaviour
 		
 		// Clamp keeps health in 0..1 even for negative damage, which heals without showing a
 		// number.
-		var	hp	=	Mathf.Clamp(healthState - damage, 0, 1.0f);
-		SetHealthState(hp);
+		SetHealthState(Mathf.Clamp(healthState - damage, 0, 1.0f));
 	}
 	
 	public	void SetHealthState(float state)
@@ -292,8 +289,7 @@ public class NPCControl : MonoBehaviour
 	/// </summary>
 	public	bool	ReachReturnPoint()
 	{
-		var	dis	=	Vector3.Distance(transform.position, returnPoint);
-		if (dis < 0.5f)
+		if (Vector3.Distance(transform.position, returnPoint) < 0.5f)
 			returnedPoint	=	true;
 		return	returnedPoint;
 	}
