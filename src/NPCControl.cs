@@ -307,16 +307,16 @@ public class NPCControl : MonoBehaviour
 	
 	public	int	SearchNearWayPoint()
 	{
-		Transform	path, mpath;
+		Transform	path, nearestPath;
 		
 		for (var i = 0; i < paths.Length; i ++)
 		{
 			path	=	paths[i];
-			// mpath is re-read each pass, so the comparison is always against the current best;
+			// nearestPath is re-read each pass, so the comparison is always against the current best;
 			// currentWayPoint must be a valid index into paths.
-			mpath	=	paths[currentWayPoint];
+			nearestPath	=	paths[currentWayPoint];
 			
-			if (Vector3.Distance(path.position, transform.position) < Vector3.Distance(mpath.position, transform.position))
+			if (Vector3.Distance(path.position, transform.position) < Vector3.Distance(nearestPath.position, transform.position))
 			{
 				currentWayPoint	=	i;
 			}
