@@ -33,7 +33,7 @@ public static class Program
 		control.objectLabel	=	npc.AddComponent<GUIText>();
 		control.firePoint	=	Child(npc, "FirePoint", 0.5f).transform;
 		control.paths	=	new Transform[3];
-		for (var i = 0; i < 3; i++)
+		for (var i = 0; i < control.paths.Length; i++)
 		{
 			control.paths[i]	=	new GameObject(tag + "Path" + i).transform;
 			control.paths[i].position	=	new Vector3(x * 4, 0.5f, i * 6 - 6);
