@@ -54,7 +54,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path, System.Type systemTypeInstance)	=>	Engine.prefabs.GetValueOrDefault(path);
+		public static Object Load(string path, System.Type type)	=>	Engine.prefabs.GetValueOrDefault(path);
 	}
 
 	public static class Physics
